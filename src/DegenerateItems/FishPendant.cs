@@ -1,14 +1,9 @@
-using BepInEx.Configuration;
 using R2API;
-using R2API.ContentManagement;
 using RoR2;
 using RoR2.Items;
-using MonoMod;
-using RoR2.ContentManagement;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
-using static RoR2.ItemDisplayRuleSet;
 using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace DegenerateItems

@@ -1,0 +1,19 @@
+using BepInEx.Logging;
+
+namespace DegenerateItems
+{
+    internal static class Log
+    {
+        private static ManualLogSource _logSource;
+
+        internal static void Init(ManualLogSource logSource)
+        {
+            _logSource = logSource;
+        }
+
+        internal static void Debug(object data)
+        {
+            _logSource.LogDebug(data);
+        }
+    }
+}
