@@ -90,9 +90,10 @@ namespace UnityEngine
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    if (line.Trim().Length > 0)
+                    string name = line.Trim();
+                    if (name.Length > 0)
                     {
-                        bundle.assets[line.Trim()] = null;
+                        bundle.assets[name] = null;
                     }
                 }
             }
