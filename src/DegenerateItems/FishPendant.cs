@@ -4,7 +4,6 @@ using RoR2.Items;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Networking;
-using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace DegenerateItems
 {
